@@ -37,7 +37,7 @@ public partial class management_LiborRatePopup : System.Web.UI.Page
        DtAddRateDate.ClientEnabled = false;
        txtFXRate.Text = dt.Rows[0]["Libor_Rate"].ToString();
     }
-    protected void Page_preinit(object sender, EventArgs e)
+    protected void Page_PreInit(object sender, EventArgs e)
     {
         string[] DALL = {"null"};  
         Gm.PageInitializer(GenericMethod.WhichCall.PageLoad, DALL);

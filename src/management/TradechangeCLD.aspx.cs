@@ -18,16 +18,15 @@ public partial class management_TradechangeCLD : System.Web.UI.Page
     Converter oconverter = new Converter();
     string[] idlist;
     /// <summary>
-    /// Static fields are shared by every request and user of this page, so the file name, paths and
-    /// export data from one user's Generate can be read by another user's Download.
+    /// The file name, paths and export data of a Generate are kept in the user's session for the
+    /// same user's Download.
     /// </summary>
-    static string filename;
-    static string path;
-    static string[] rowString1;
+    string filename { get { return (string)Session["cldfilename"]; } set { Session["cldfilename"] = value; } }
+    string path { get { return (string)Session["cldpath"]; } set { Session["cldpath"] = value; } }
     string id;
-    static string savefilepath;
-    static string idfilename = string.Empty;
-    static string idfilepath = string.Empty;
+    string savefilepath { get { return (string)Session["cldsavefilepath"]; } set { Session["cldsavefilepath"] = value; } }
+    string idfilename = string.Empty;
+    string idfilepath = string.Empty;
     /// <summary>
     /// Checks page access on the first request only; postbacks are not checked again here.
     /// </summary>
@@ -56,10 +55,9 @@ public partial class management_TradechangeCLD : System.Web.UI.Page
     }
 
     /// <summary>
-    /// The single static DataSet holds the last export for the whole application; Reset clears it
-    /// before each fill.
+    /// The user's last export, kept in the session; Reset clears it before each fill.
     /// </summary>
-    private static DataSet dsexport = new DataSet();
+    private DataSet dsexport { get { return (DataSet)(Session["cldexport"] ?? (Session["cldexport"] = new DataSet())); } }
     /// <summary>
     /// Sets the date editor to today's server date, using the third entry of the date's standard
     /// format strings.
@@ -144,18 +142,14 @@ public partial class management_TradechangeCLD : System.Web.UI.Page
                     {
                         for (int i = 0; i < numColumns; i++)
                         {
-                            // A null column writes nothing, not even its comma, so rows that
-                            // contain nulls have fewer fields.
-                            if (!Convert.IsDBNull(dr[i]))
+                            // A null column writes an empty field with its comma.
+                            if (i == (numColumns - 1))
                             {
-                                if (i == (numColumns - 1))
-                                {
-                                    sw.Write(dr[i]);
-                                }
-                                else
-                                {
-                                    sw.Write(dr[i] + ",");
-                                }
+                                sw.Write(dr[i]);
+                            }
+                            else
+                            {
+                                sw.Write(dr[i] + ",");
                             }
 
                         }
@@ -224,16 +218,13 @@ public partial class management_TradechangeCLD : System.Web.UI.Page
                 {
                     for (int i = 0; i < numColumns; i++)
                     {
-                        if (!Convert.IsDBNull(dr[i]))
+                        if (i == (numColumns - 1))
                         {
-                            if (i == (numColumns - 1))
-                            {
-                                sw.Write(dr[i]);
-                            }
-                            else
-                            {
-                                sw.Write(dr[i] + ",");
-                            }
+                            sw.Write(dr[i]);
+                        }
+                        else
+                        {
+                            sw.Write(dr[i] + ",");
                         }
 
                     }
