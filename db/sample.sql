@@ -46,13 +46,12 @@ insert into master_equity (Equity_SeriesID, Equity_TickerSymbol, Equity_Series, 
 insert into tbl_master_contact (cnt_internalId, cnt_ucc, cnt_firstName, cnt_branchid) values ('CL901', 'C901', 'Anand Traders', 1), ('CL902', 'C902', 'Bharat Metals', 1);
 insert into tbl_master_party (party_id, party_name) values ('PT901', 'MCX Clearing House'), ('PT902', 'Mehta Sub-Broking');
 
--- Contract note numbers: NSE-CM settlement 2026240 N from 2026-12-11, contract pattern 2, clients in branches 12 and 13 and groups, their trades
+-- Contract note numbers: NSE-CM settlement 2026240 N (from 2026-12-11), its contract pattern, clients, branches, groups, trades
 insert into Master_Settlements values (1201, 1, '2026240', 'N', '2026-2027', '2026-12-11 00:00:00');
 insert into Config_BrokerageMain values (1201, 'COM001', 1, 2, '2026-04-01 00:00:00', null);
 insert into tbl_master_branch values (12, 'Mumbai Fort'), (13, 'Pune Camp');
 insert into tbl_master_contact (cnt_internalId, cnt_ucc, cnt_firstName, cnt_branchid) values ('CL1201', 'C1201', 'Asha Mehta', 12), ('CL1202', 'C1202', 'Ravi Shah', 12), ('CL1203', 'C1203', 'Sunil Das', 13);
 insert into tbl_master_groupmaster values (1201, 'Mehta Family', 'Family'), (1202, 'Desk A', 'Dealer');
 insert into tbl_trans_group values (1201, 'CL1201', 1201, 'Family'), (1202, 'CL1203', 1201, 'Family'), (1203, 'CL1202', 1202, 'Dealer');
-insert into trans_exchangetrades (exchangetrades_id, ExchangeTrades_CompanyID, ExchangeTrades_Segment, ExchangeTrades_SettlementNumber, ExchangeTrades_SettlementType, ExchangeTrades_TradeDate, ExchangeTrades_TradeNumber, ExchangeTrades_CustomerID, ExchangeTrades_ProductSeriesID, ExchangeTrades_BuySell, ExchangeTrades_Quantity, ExchangeTrades_UnitPrice, ExchangeTrades_FinYear) values
- (1201, 'COM001', 1, '2026240', 'N', '2026-12-11 10:05:00', 'T1201', 'CL1201', 1, 'B', 10, 2850, '2026-2027'), (1202, 'COM001', 1, '2026240', 'N', '2026-12-11 10:20:00', 'T1202', 'CL1201', 2, 'S', 5, 1910, '2026-2027'),
- (1203, 'COM001', 1, '2026240', 'N', '2026-12-11 11:00:00', 'T1203', 'CL1202', 3, 'B', 2, 4100, '2026-2027'), (1204, 'COM001', 1, '2026240', 'N', '2026-12-11 11:30:00', 'T1204', 'CL1203', 1, 'S', 8, 2855, '2026-2027');
+insert into trans_exchangetrades (exchangetrades_id, ExchangeTrades_CustomerID, ExchangeTrades_ProductSeriesID, ExchangeTrades_BuySell, ExchangeTrades_Quantity, ExchangeTrades_UnitPrice, ExchangeTrades_CompanyID, ExchangeTrades_Segment, ExchangeTrades_SettlementNumber, ExchangeTrades_SettlementType, ExchangeTrades_TradeDate, ExchangeTrades_FinYear)
+ select *, 'COM001', 1, '2026240', 'N', '2026-12-11 10:30:00', '2026-2027' from (values (1201, 'CL1201', 1, 'B', 10, 2850), (1202, 'CL1201', 2, 'S', 5, 1910), (1203, 'CL1202', 3, 'B', 2, 4100), (1204, 'CL1203', 1, 'S', 8, 2855));

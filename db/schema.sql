@@ -37,7 +37,7 @@ create table tbl_master_companyExchange (exch_compId text, exch_segmentId intege
 create table trans_comexchangetrades (ComExchangeTrades_ID integer primary key, ComExchangeTrades_CompanyID text, ComExchangeTrades_Segment integer, ComExchangeTrades_FinYear text, ComExchangeTrades_SettlementNumber text, ComExchangeTrades_SettlementType text, ComExchangeTrades_TradeDate text, ComExchangeTrades_OrderNumber text, ComExchangeTrades_TradeNumber text, ComExchangeTrades_CustomerID text, ComExchangeTrades_IsClient text, ComExchangeTrades_BuySell text, ComExchangeTrades_ProductSeriesID integer, ComExchangeTrades_TradeCategory text, ComExchangeTrades_QuantityLots numeric, ComExchangeTrades_UnitPrice numeric, ComExchangeTrades_Remarks text, ComExchangeTrades_CreateUser integer);
 create table tbl_master_party (party_id text primary key, party_name text not null);
 
--- Contract note numbers (Trans_ContractNoteNumbers: every number given in a company, segment and year; cnn_Free 1 once deleted)
+-- Contract note numbers (Trans_ContractNoteNumbers: each number given in a company, segment, year; cnn_Free 1 once freed)
 create table Master_Settlements (Settlements_ID integer primary key, Settlements_ExchangeSegmentID integer, Settlements_Number text, Settlements_TypeSuffix text, Settlements_FinYear text, Settlements_StartDateTime text);
 create table Config_BrokerageMain (BrokerageMain_ID integer primary key, BrokerageMain_CompanyID text, BrokerageMain_SegmentID integer, BrokerageMain_ContractPattern integer, BrokerageMain_FromDate text, BrokerageMain_UntilDate text);
 create table tbl_master_branch (branch_id integer primary key, branch_description text);

@@ -17,8 +17,9 @@ public sealed class Site : IDisposable
 
     public Site()
     {
-        process = Process.Start(new ProcessStartInfo("bash", new[] { "host/start.sh", DbPath }) { WorkingDirectory = Repo });
         using var http = new HttpClient();
+        if (http.GetAsync(Root).ContinueWith(t => t.IsCompletedSuccessfully).Result) throw new InvalidOperationException("another site is running on " + Root);
+        process = Process.Start(new ProcessStartInfo("bash", new[] { "host/start.sh", DbPath }) { WorkingDirectory = Repo });
         for (var started = DateTime.Now; ; Thread.Sleep(500))
         {
             try { if (http.GetAsync(Root + "Login.aspx").Result.StatusCode == HttpStatusCode.OK) return; }

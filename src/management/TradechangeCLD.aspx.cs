@@ -142,15 +142,19 @@ public partial class management_TradechangeCLD : System.Web.UI.Page
                     {
                         for (int i = 0; i < numColumns; i++)
                         {
-                            // A null column writes an empty field with its comma.
-                            if (i == (numColumns - 1))
+                            // A null column writes an empty field, with its comma.
+                            if (!Convert.IsDBNull(dr[i]))
                             {
-                                sw.Write(dr[i]);
+                                if (i == (numColumns - 1))
+                                {
+                                    sw.Write(dr[i]);
+                                }
+                                else
+                                {
+                                    sw.Write(dr[i] + ",");
+                                }
                             }
-                            else
-                            {
-                                sw.Write(dr[i] + ",");
-                            }
+                            else if (i != (numColumns - 1)) sw.Write(",");
 
                         }
                         sw.Write(sw.NewLine);
@@ -218,14 +222,18 @@ public partial class management_TradechangeCLD : System.Web.UI.Page
                 {
                     for (int i = 0; i < numColumns; i++)
                     {
-                        if (i == (numColumns - 1))
+                        if (!Convert.IsDBNull(dr[i]))
                         {
-                            sw.Write(dr[i]);
+                            if (i == (numColumns - 1))
+                            {
+                                sw.Write(dr[i]);
+                            }
+                            else
+                            {
+                                sw.Write(dr[i] + ",");
+                            }
                         }
-                        else
-                        {
-                            sw.Write(dr[i] + ",");
-                        }
+                        else if (i != (numColumns - 1)) sw.Write(",");
 
                     }
                     sw.Write(sw.NewLine);
