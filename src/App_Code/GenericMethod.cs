@@ -50,7 +50,7 @@ namespace BusinessLogicLayer
                     sql = "select isnull(cnt_firstName,'')+' ['+isnull(cnt_ucc,'')+']' as text, cnt_internalId as id from tbl_master_contact where cnt_firstName like @text+'%' or cnt_ucc like @text+'%' order by cnt_firstName";
                     break;
                 case "ClientCode":
-                    sql = "select cnt_firstName+' ['+cnt_ucc+']' as text, cnt_internalId+'-'+cnt_ucc as id from tbl_master_contact where cnt_internalId like 'CL%' and (cnt_firstName like @text+'%' or cnt_ucc like @text+'%') order by cnt_firstName";
+                    sql = "select isnull(cnt_firstName,'')+' ['+isnull(cnt_ucc,'')+']' as text, cnt_internalId+'-'+isnull(cnt_ucc,'') as id from tbl_master_contact where cnt_internalId like 'CL%' and (cnt_firstName like @text+'%' or cnt_ucc like @text+'%') order by cnt_firstName";
                     break;
                 case "Branch":
                     sql = "select branch_description as text, branch_id as id from tbl_master_branch where branch_description like @text+'%' order by branch_description";
