@@ -6,14 +6,10 @@
     // read from the user's row and the user's last-segment row.
     protected void btnLogin_Click(object sender, EventArgs e)
     {
-        DataTable dt = new DataTable();
-        using (SqlConnection con = new SqlConnection(ConfigurationManager.AppSettings["DBConnectionDefault"]))
-        using (SqlCommand cmd = new SqlCommand("select u.user_id, u.user_name, u.user_group, s.seg_id, s.seg_ExchangeSegmentID, l.ls_lastCompany, l.ls_lastFinYear, l.ls_lastSettNo from tbl_master_user u join tbl_trans_LastSegment l on l.ls_userId = u.user_id join tbl_master_segment s on s.seg_id = l.ls_lastSegment where u.user_loginId = @login and u.user_password = @password", con))
-        {
-            cmd.Parameters.AddWithValue("@login", txtUserId.Text.Trim());
-            cmd.Parameters.AddWithValue("@password", txtPassword.Text);
-            new SqlDataAdapter(cmd).Fill(dt);
-        }
+        SqlCommand cmd = new SqlCommand("select u.user_id, u.user_name, u.user_group, s.seg_id, s.seg_ExchangeSegmentID, l.ls_lastCompany, l.ls_lastFinYear, l.ls_lastSettNo from tbl_master_user u join tbl_trans_LastSegment l on l.ls_userId = u.user_id join tbl_master_segment s on s.seg_id = l.ls_lastSegment where u.user_loginId = @login and u.user_password = @password");
+        cmd.Parameters.AddWithValue("@login", txtUserId.Text.Trim());
+        cmd.Parameters.AddWithValue("@password", txtPassword.Text);
+        DataTable dt = new DBEngine(string.Empty).GetDataTable(cmd);
         if (dt.Rows.Count == 0)
         {
             lblMessage.Text = "Wrong login id or password.";

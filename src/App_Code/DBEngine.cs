@@ -20,10 +20,17 @@ public class DBEngine
 
     public DataTable GetDataTable(string sql)
     {
+        return GetDataTable(new SqlCommand(sql));
+    }
+
+    /// <summary>Runs a command (SQL with its parameters) on this engine's connection.</summary>
+    public DataTable GetDataTable(SqlCommand cmd)
+    {
         DataTable dt = new DataTable();
         using (SqlConnection con = new SqlConnection(connection))
-        using (SqlDataAdapter da = new SqlDataAdapter(sql, con))
+        using (SqlDataAdapter da = new SqlDataAdapter(cmd))
         {
+            cmd.Connection = con;
             da.Fill(dt);
         }
         return dt;
@@ -88,16 +95,11 @@ public class DBEngine
         SqlCommand cmd = new SqlCommand("select count(*) from tbl_trans_PageAccess where pa_group=@group and pa_page=@page");
         cmd.Parameters.AddWithValue("@group", context.Session["usergroup"].ToString());
         cmd.Parameters.AddWithValue("@page", Path.GetFileName(new Uri(url).AbsolutePath));
-        using (SqlConnection con = new SqlConnection(connection))
+        if (Convert.ToInt32(GetDataTable(cmd).Rows[0][0]) == 0)
         {
-            cmd.Connection = con;
-            con.Open();
-            if (Convert.ToInt32(cmd.ExecuteScalar()) == 0)
-            {
-                context.Response.StatusCode = 403;
-                context.Response.Write("You are not allowed to open this page.");
-                context.Response.End();
-            }
+            context.Response.StatusCode = 403;
+            context.Response.Write("You are not allowed to open this page.");
+            context.Response.End();
         }
     }
 }

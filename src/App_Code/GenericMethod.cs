@@ -1,5 +1,4 @@
 using System;
-using System.Configuration;
 using System.Data;
 using System.Data.SqlClient;
 using System.Web;
@@ -64,18 +63,13 @@ namespace BusinessLogicLayer
                 default:
                     return new DataTable();
             }
-            DataTable dt = new DataTable();
-            using (SqlConnection con = new SqlConnection(ConfigurationManager.AppSettings["DBConnectionDefault"]))
-            using (SqlCommand cmd = new SqlCommand(sql, con))
+            SqlCommand cmd = new SqlCommand(sql);
+            cmd.Parameters.AddWithValue("@text", text);
+            for (int i = 1; i < parts.Length; i++)
             {
-                cmd.Parameters.AddWithValue("@text", text);
-                for (int i = 1; i < parts.Length; i++)
-                {
-                    cmd.Parameters.AddWithValue("@arg" + i, parts[i]);
-                }
-                new SqlDataAdapter(cmd).Fill(dt);
+                cmd.Parameters.AddWithValue("@arg" + i, parts[i]);
             }
-            return dt;
+            return new DBEngine(string.Empty).GetDataTable(cmd);
         }
     }
 }
