@@ -94,8 +94,8 @@ static class Runner
                 foreach (var p in bind)
                     if (Regex.Match(stmt, "@" + Regex.Escape(p.Name) + @"\b", RegexOptions.IgnoreCase) is { Success: true } used)
                         cmd.Parameters.AddWithValue(used.Value, p.Text == null ? DBNull.Value
-                            : p.Type is 0x26 or 0x68 ? long.Parse(p.Text, CultureInfo.InvariantCulture)
-                            : p.Type is 0x6A or 0x6C or 0x6D or 0x6E ? double.Parse(p.Text, CultureInfo.InvariantCulture) : p.Text);
+                            : p.Type is 0x26 ? long.Parse(p.Text, CultureInfo.InvariantCulture)
+                            : p.Type is 0x6A or 0x6C ? double.Parse(p.Text, CultureInfo.InvariantCulture) : p.Text);
             using var r = cmd.ExecuteReader();
             if (r.FieldCount > 0) Send(w, r, doneToken);
             else w.Done(doneToken, (ushort)(r.RecordsAffected >= 0 ? 0x11 : 0x01), Math.Max(r.RecordsAffected, 0));

@@ -89,16 +89,15 @@ sealed class TdsReader
         string value;
         switch (type)
         {
-            case 0xE7: case 0xEF: case 0xA7: case 0xAF: case 0xA5: case 0xAD:
+            case 0xE7: case 0xEF: case 0xA7: case 0xAF:
                 {
                     int max = UShort();
-                    bool text = type != 0xA5 && type != 0xAD, wide = type == 0xE7 || type == 0xEF;
-                    if (text) Take(5);
+                    bool wide = type == 0xE7 || type == 0xEF;
+                    Take(5); // collation
                     byte[] data;
                     if (max == 0xFFFF) data = Plp();
                     else { int len = UShort(); data = len == 0xFFFF ? null : Take(len); }
-                    value = data == null ? null : !text ? "0x" + Convert.ToHexString(data)
-                        : wide ? Encoding.Unicode.GetString(data) : Encoding.Latin1.GetString(data);
+                    value = data == null ? null : wide ? Encoding.Unicode.GetString(data) : Encoding.Latin1.GetString(data);
                     break;
                 }
             case 0x6A: case 0x6C:
@@ -111,14 +110,7 @@ sealed class TdsReader
                     value = (neg ? "-" : "") + (scale == 0 ? digits : digits.Substring(0, digits.Length - scale) + "." + digits.Substring(digits.Length - scale));
                     break;
                 }
-            case 0x28: case 0x29: case 0x2A: case 0x2B:
-                {
-                    int scale = type == 0x28 ? 0 : Byte();
-                    int len = Byte();
-                    value = len == 0 ? null : Time(type, scale, Take(len));
-                    break;
-                }
-            case 0x26: case 0x68: case 0x6D: case 0x6E: case 0x6F: case 0x24:
+            case 0x26: case 0x6F:
                 {
                     Byte();
                     int len = Byte();
@@ -150,28 +142,11 @@ sealed class TdsReader
         {
             case 0x26: return d.Length == 1 ? d[0].ToString() : d.Length == 2 ? BitConverter.ToInt16(d).ToString(inv)
                     : d.Length == 4 ? BitConverter.ToInt32(d).ToString(inv) : BitConverter.ToInt64(d).ToString(inv);
-            case 0x68: return d[0] != 0 ? "1" : "0";
-            case 0x6D: return d.Length == 4 ? BitConverter.ToSingle(d).ToString("R", inv) : BitConverter.ToDouble(d).ToString("R", inv);
-            case 0x6E:
-                long money = d.Length == 4 ? BitConverter.ToInt32(d) : ((long)BitConverter.ToInt32(d, 0) << 32) | BitConverter.ToUInt32(d, 4);
-                return (money / 10000m).ToString(inv);
-            case 0x6F:
+            default: // 0x6F DATETIMN
                 var t = d.Length == 4
                     ? new DateTime(1900, 1, 1).AddDays(BitConverter.ToUInt16(d, 0)).AddMinutes(BitConverter.ToUInt16(d, 2))
                     : new DateTime(1900, 1, 1).AddDays(BitConverter.ToInt32(d, 0)).AddMilliseconds(Math.Round(BitConverter.ToUInt32(d, 4) * 10 / 3.0));
                 return t.ToString(Proc.DateFormat, inv);
-            default: return new Guid(d).ToString();
         }
-    }
-
-    static string Time(byte type, int scale, byte[] d)
-    {
-        int tlen = type == 0x28 ? 0 : scale <= 2 ? 3 : scale <= 4 ? 4 : 5;
-        long ticks = 0;
-        for (int i = tlen - 1; i >= 0; i--) ticks = (ticks << 8) | d[i];
-        for (int i = scale; i < 7; i++) ticks *= 10;
-        if (type == 0x29) return new TimeSpan(ticks).ToString(@"hh\:mm\:ss");
-        int days = d[tlen] | (d[tlen + 1] << 8) | (d[tlen + 2] << 16);
-        return new DateTime(1, 1, 1).AddDays(days).AddTicks(ticks).ToString(Proc.DateFormat, CultureInfo.InvariantCulture);
     }
 }
