@@ -36,10 +36,14 @@ public class CldTests
     }
 
     [Fact]
-    public async Task ADateWithNoChangedTradesShowsNorecord()
+    public async Task ADateWithNoChangedTradesShowsNorecordAndDownloadThenSendsNothing()
     {
         var browser = await Generate("admin", "admin123", "10-12-2026");
         Assert.Contains("norecord();", browser.Html);
         Assert.DoesNotContain("alertshow();", browser.Html);
+        // A Download from a page left open, with no file generated in this session.
+        await browser.Post(new() { ["txtname"] = "12345_CLD1012.T01" }, "btnDownload");
+        Assert.Equal(System.Net.HttpStatusCode.OK, browser.Status);
+        Assert.Contains("Page_Load();", browser.Html);
     }
 }

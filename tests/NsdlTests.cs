@@ -6,8 +6,13 @@ public class NsdlTests
     public NsdlTests(Site site) { }
 
     [Fact]
-    public async Task AKnownIsinShowsItsRtaAndAnUnknownOneShowsEmptyFields()
+    public async Task AKnownIsinShowsItsRtaToASignedInUserAndAnUnknownOneShowsEmptyFields()
     {
+        var anonymous = new Browser();
+        await anonymous.Get("management/frmNsdlISIN_ShowDetails.aspx?Id=2");
+        Assert.Contains("SignOff();", anonymous.Html);
+        Assert.Equal("", anonymous.Value("txtRTAName"));
+
         var browser = await Browser.SignIn();
         await browser.Get("management/frmNsdlISIN_ShowDetails.aspx?Id=2");
         Assert.Equal("IN200202", browser.Value("txtRTACode"));

@@ -57,6 +57,10 @@ public partial class management_Marginfoiframe : System.Web.UI.Page, System.Web.
 
     protected void btnYes_Click(object sender, EventArgs e)
     {
+        if (Session["userid"] == null)
+        {
+            return;
+        }
         DBEngine temp = new DBEngine(System.Configuration.ConfigurationSettings.AppSettings["DBConnectionDefault"]);
         string[,] companyid = temp.GetFieldValue(" tbl_trans_LastSegment ", "ls_lastCompany", "ls_lastSegment='" + Session["userlastsegment"].ToString().Trim() + "'", 1);
 

@@ -180,10 +180,16 @@ public partial class management_TradechangeCLD : System.Web.UI.Page
     }
     /// <summary>
     /// The user may have edited txtname after Generate. The file is written again under the new
-    /// name, the record is renamed, the trades are marked, and then the file is streamed.
+    /// name, the record is renamed, the trades are marked, and then the file is streamed. Nothing
+    /// is done when this session has generated no file, or when the name is shorter than two
+    /// characters.
     /// </summary>
     protected void Download_Click(object sender, EventArgs e)
     {
+        if (path == null || txtname.Text.Length < 2)
+        {
+            return;
+        }
         DataTable idtable = oDBEngine.GetDataTable("Trans_ExportFiles", "ExportFiles_ID", "ExportFiles_Segment='" + Convert.ToInt32(Session["usersegid"].ToString()) + "' and ExportFiles_Type='CLD'  and ExportFiles_Name='" + (filename ?? string.Empty).Replace("'", "''") + "' and ExportFiles_Path='" + (savefilepath ?? string.Empty).Replace("'", "''") + "' and ExportFiles_CreateUser='" + Session["userid"].ToString().Replace("'", "''") + "' and ExportFiles_CreateDateTime='" + oDBEngine.GetDate().ToShortDateString() + "'");
 
         // If no matching record is found, id stays null, and the update and lookup below match
@@ -248,8 +254,7 @@ public partial class management_TradechangeCLD : System.Web.UI.Page
             idfilepath = idtable1.Rows[0][1].ToString();
         }
 
-        // Stamps each trade in table 2 with the last two characters of the file name, so the name
-        // must be at least two characters long.
+        // Stamps each trade in table 2 with the last two characters of the file name.
         for (int i = 0; i < dsexport.Tables[2].Rows.Count; i++)
         {
             oDBEngine.SetFieldValue("trans_exchangetrades", "exchangetrades_tradechangeacceptedbyexchange='" + txtname.Text.Substring(txtname.Text.Length - 2, 2).Replace("'", "''") + "' ", "exchangetrades_id='" + dsexport.Tables[2].Rows[i]["exchangetrades_id"].ToString().Replace("'", "''") + "'");

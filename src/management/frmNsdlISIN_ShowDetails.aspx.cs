@@ -18,6 +18,7 @@ public partial class management_frmNsdlISIN_ShowDetails : System.Web.UI.Page, Sy
         if (System.Web.HttpContext.Current.Session["userid"] == null)
         {
             this.Page.ClientScript.RegisterStartupScript(this.GetType(), "SighOff", "<script>SignOff();</script>");
+            return;
         }
 
         ClearArr();
