@@ -27,8 +27,8 @@ public partial class management_Marginfoiframe : System.Web.UI.Page, System.Web.
     {
         if (!IsPostBack)
         {
-            String ComaPath = System.Web.HttpContext.Current.Request.Url.ToString();
-            oDBEngine.Call_CheckPageaccessebility(ComaPath);
+            String strPageURL = System.Web.HttpContext.Current.Request.Url.ToString();
+            oDBEngine.Call_CheckPageaccessebility(strPageURL);
         }
     }
     protected void Page_Load(object sender, EventArgs e)
@@ -61,8 +61,7 @@ public partial class management_Marginfoiframe : System.Web.UI.Page, System.Web.
         {
             return;
         }
-        DBEngine temp = new DBEngine(System.Configuration.ConfigurationSettings.AppSettings["DBConnectionDefault"]);
-        string[,] companyid = temp.GetFieldValue(" tbl_trans_LastSegment ", "ls_lastCompany", "ls_lastSegment='" + Session["userlastsegment"].ToString().Trim() + "'", 1);
+        string[,] companyid = oDBEngine.GetFieldValue(" tbl_trans_LastSegment ", "ls_lastCompany", "ls_lastSegment='" + Session["userlastsegment"].ToString().Trim() + "'", 1);
 
         ClearArray();
         InputName[0] = "Module";         InputName[1] = "Date";         InputName[2] = "ModifyUser";        InputName[3] = "ExcSegmt";        InputName[4] = "ExchangeTrades_CompanyID";        InputName[5] = "FilePath";
@@ -109,10 +108,9 @@ public partial class management_Marginfoiframe : System.Web.UI.Page, System.Web.
 
             path = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], FileName);
 
-            Session["path"] = path.ToString();
-            Session["UploadPath"] = UploadPath.ToString();
+            Session["path"] = path;
+            Session["UploadPath"] = UploadPath;
 
-            file = new FileInfo(UploadPath);
             File.Copy(UploadPath, path, true);
 
             string TmpData;
@@ -120,21 +118,19 @@ public partial class management_Marginfoiframe : System.Web.UI.Page, System.Web.
             {
                 while ((TmpData = sr.ReadLine()) != null)
                 {
-                    arr = TmpData.ToString().Split(',');
+                    arr = TmpData.Split(',');
                 }
             }
-            Session["TmpDate"] = arr[0].ToString().Trim();
+            Session["TmpDate"] = arr[0].Trim();
 
             if (cmbFileType.SelectedValue == "1")
             {
                 if (Session["userid"] != null)
                 {
-                    DBEngine temp1 = new DBEngine(System.Configuration.ConfigurationSettings.AppSettings["DBConnectionDefault"]);
-
                     ClearArray();
                     InputName[0] = "Module";                    InputName[1] = "Date";                    InputName[2] = "ModifyUser";                    InputName[3] = "ExcSegmt";                    InputName[4] = "ExchangeTrades_CompanyID";                    InputName[5] = "FilePath";
                     InputType[0] = "V";                    InputType[1] = "D";                    InputType[2] = "I";                    InputType[3] = "I";                    InputType[4] = "C";                    InputType[5] = "V";
-                    InputValue[0] = "Select_Margin_ByDate"; InputValue[1] = Session["TmpDate"].ToString(); InputValue[2] = Session["userid"].ToString(); InputValue[3] = System.Web.HttpContext.Current.Session["usersegid"].ToString().Trim(); InputValue[4] = System.Web.HttpContext.Current.Session["LastCompany"].ToString().Trim(); InputValue[5] = path.ToString().Trim();
+                    InputValue[0] = "Select_Margin_ByDate"; InputValue[1] = Session["TmpDate"].ToString(); InputValue[2] = Session["userid"].ToString(); InputValue[3] = System.Web.HttpContext.Current.Session["usersegid"].ToString().Trim(); InputValue[4] = System.Web.HttpContext.Current.Session["LastCompany"].ToString().Trim(); InputValue[5] = path.Trim();
                     DataTable dt = SQLProcedures.SelectProcedureArr("SP_INSUP_MarginFOCSV", InputName, InputType, InputValue);
 
                     if (dt.Rows.Count > 0)  //=== If Dateid exists
@@ -149,7 +145,7 @@ public partial class management_Marginfoiframe : System.Web.UI.Page, System.Web.
                     {
                         ClearArray();                        InputName[0] = "Module";                         InputName[1] = "Date";                         InputName[2] = "ModifyUser";                        InputName[3] = "ExcSegmt";                        InputName[4] = "ExchangeTrades_CompanyID";                        InputName[5] = "FilePath";
                         InputType[0] = "V";                         InputType[1] = "D";                        InputType[2] = "I";                        InputType[3] = "I";                        InputType[4] = "C";                        InputType[5] = "V";
-                        InputValue[0] = "InsertMarginFODataCSV"; InputValue[1] = Session["TmpDate"].ToString(); InputValue[2] = Session["userid"].ToString(); InputValue[3] = System.Web.HttpContext.Current.Session["usersegid"].ToString().Trim(); InputValue[4] = System.Web.HttpContext.Current.Session["LastCompany"].ToString().Trim(); InputValue[5] = path.ToString().Trim();
+                        InputValue[0] = "InsertMarginFODataCSV"; InputValue[1] = Session["TmpDate"].ToString(); InputValue[2] = Session["userid"].ToString(); InputValue[3] = System.Web.HttpContext.Current.Session["usersegid"].ToString().Trim(); InputValue[4] = System.Web.HttpContext.Current.Session["LastCompany"].ToString().Trim(); InputValue[5] = path.Trim();
                         SQLProcedures.SelectProcedureArr("SP_INSUP_MarginFOCSV", InputName, InputType, InputValue);
                         importstatus.Text = "File " + FileName + " Successfully Uploaded<br>";
                         importstatus.ForeColor = System.Drawing.Color.DarkGreen;
@@ -172,12 +168,10 @@ public partial class management_Marginfoiframe : System.Web.UI.Page, System.Web.
             {
                 if (Session["userid"] != null)
                 {
-                    DBEngine temp1 = new DBEngine(System.Configuration.ConfigurationSettings.AppSettings["DBConnectionDefault"]);
-
                     ClearArray();
                     InputName[0] = "Module";                    InputName[1] = "FilePath";                    InputName[2] = "ModifyUser";                    InputName[3] = "ExcSegmt";                    InputName[4] = "ComExchangeTrades_CompanyID";                    InputName[5] = "Adhoc";
                     InputType[0] = "V";                    InputType[1] = "V";                    InputType[2] = "I";                    InputType[3] = "I";                    InputType[4] = "C";                    InputType[5] = "V";
-                    InputValue[0] = "InsertExportPosition"; InputValue[1] = path.ToString().Trim(); InputValue[2] = Session["userid"].ToString(); InputValue[3] = System.Web.HttpContext.Current.Session["usersegid"].ToString().Trim(); InputValue[4] = System.Web.HttpContext.Current.Session["LastCompany"].ToString().Trim();
+                    InputValue[0] = "InsertExportPosition"; InputValue[1] = path.Trim(); InputValue[2] = Session["userid"].ToString(); InputValue[3] = System.Web.HttpContext.Current.Session["usersegid"].ToString().Trim(); InputValue[4] = System.Web.HttpContext.Current.Session["LastCompany"].ToString().Trim();
 
                     if (txtAdhoc.Text != "")
                     {
@@ -211,13 +205,11 @@ public partial class management_Marginfoiframe : System.Web.UI.Page, System.Web.
             {
                 if (Session["userid"] != null)
                 {
-                    DBEngine temp1 = new DBEngine(System.Configuration.ConfigurationSettings.AppSettings["DBConnectionDefault"]);
-
                     ClearArray();
 
                     InputName[0] = "Module";                    InputName[1] = "FilePath";                    InputName[2] = "ModifyUser";                    InputName[3] = "ExcSegmt";                    InputName[4] = "ComExchangeTrades_CompanyID";                    InputName[5] = "Adhoc";
                     InputType[0] = "V";                    InputType[1] = "V";                    InputType[2] = "I";                    InputType[3] = "I";                    InputType[4] = "C";                    InputType[5] = "V";
-                    InputValue[0] = "InsertSpanMargin";     InputValue[1] = path.ToString().Trim(); InputValue[2] = Session["userid"].ToString(); InputValue[3] = System.Web.HttpContext.Current.Session["usersegid"].ToString().Trim(); InputValue[4] = System.Web.HttpContext.Current.Session["LastCompany"].ToString().Trim();
+                    InputValue[0] = "InsertSpanMargin";     InputValue[1] = path.Trim(); InputValue[2] = Session["userid"].ToString(); InputValue[3] = System.Web.HttpContext.Current.Session["usersegid"].ToString().Trim(); InputValue[4] = System.Web.HttpContext.Current.Session["LastCompany"].ToString().Trim();
 
                     if (txtAdhoc.Text != "")
                     {
@@ -253,13 +245,11 @@ public partial class management_Marginfoiframe : System.Web.UI.Page, System.Web.
             {
                 if (Session["userid"] != null)
                 {
-                    DBEngine temp1 = new DBEngine(System.Configuration.ConfigurationSettings.AppSettings["DBConnectionDefault"]);
-
                     ClearArray();
 
                     InputName[0] = "Module";                    InputName[1] = "FilePath";                    InputName[2] = "ModifyUser";                    InputName[3] = "ExcSegmt";                    InputName[4] = "ExchangeTrades_CompanyID";
                     InputType[0] = "V";                    InputType[1] = "V";                    InputType[2] = "I";                    InputType[3] = "I";                    InputType[4] = "C";
-                    InputValue[0] = "UpdateMarginFOData";   InputValue[1] = path.ToString().Trim(); InputValue[2] = Session["userid"].ToString(); InputValue[3] = System.Web.HttpContext.Current.Session["usersegid"].ToString().Trim(); InputValue[4] = System.Web.HttpContext.Current.Session["LastCompany"].ToString().Trim();
+                    InputValue[0] = "UpdateMarginFOData";   InputValue[1] = path.Trim(); InputValue[2] = Session["userid"].ToString(); InputValue[3] = System.Web.HttpContext.Current.Session["usersegid"].ToString().Trim(); InputValue[4] = System.Web.HttpContext.Current.Session["LastCompany"].ToString().Trim();
 
                     SQLProcedures.SelectProcedureArr("[Import_NSEFO_MG17]", InputName, InputType, InputValue);
 
@@ -285,13 +275,11 @@ public partial class management_Marginfoiframe : System.Web.UI.Page, System.Web.
             {
                 if (Session["userid"] != null)
                 {
-                    DBEngine temp1 = new DBEngine(System.Configuration.ConfigurationSettings.AppSettings["DBConnectionDefault"]);
-
                     ClearArray();
 
                     InputName[0] = "Module";                    InputName[1] = "FilePath";                    InputName[2] = "ModifyUser";                    InputName[3] = "ExcSegmt";                    InputName[4] = "ExchangeTrades_CompanyID";
                     InputType[0] = "V";                    InputType[1] = "V";                    InputType[2] = "I";                    InputType[3] = "I";                    InputType[4] = "C";
-                    InputValue[0] = "UpdateMarginFOData";   InputValue[1] = path.ToString().Trim(); InputValue[2] = Session["userid"].ToString(); InputValue[3] = System.Web.HttpContext.Current.Session["usersegid"].ToString().Trim(); InputValue[4] = System.Web.HttpContext.Current.Session["LastCompany"].ToString().Trim();
+                    InputValue[0] = "UpdateMarginFOData";   InputValue[1] = path.Trim(); InputValue[2] = Session["userid"].ToString(); InputValue[3] = System.Web.HttpContext.Current.Session["usersegid"].ToString().Trim(); InputValue[4] = System.Web.HttpContext.Current.Session["LastCompany"].ToString().Trim();
 
                     SQLProcedures.SelectProcedureArr("[UDIFF_NSEFO_Margin]", InputName, InputType, InputValue);
 
@@ -317,13 +305,11 @@ public partial class management_Marginfoiframe : System.Web.UI.Page, System.Web.
             {
                 if (Session["userid"] != null)
                 {
-                    DBEngine temp1 = new DBEngine(System.Configuration.ConfigurationSettings.AppSettings["DBConnectionDefault"]);
-
                     ClearArray();
 
                     InputName[0] = "Module";                    InputName[1] = "FilePath";                    InputName[2] = "ModifyUser";                    InputName[3] = "ExcSegmt";                    InputName[4] = "ComExchangeTrades_CompanyID";                    InputName[5] = "Date";
                     InputType[0] = "V";                    InputType[1] = "V";                    InputType[2] = "I";                    InputType[3] = "I";                    InputType[4] = "C";                    InputType[5] = "D";
-                    InputValue[0] = "InsertExportPosition"; InputValue[1] = path.ToString().Trim(); InputValue[2] = Session["userid"].ToString(); InputValue[3] = System.Web.HttpContext.Current.Session["usersegid"].ToString().Trim(); InputValue[4] = System.Web.HttpContext.Current.Session["LastCompany"].ToString().Trim(); InputValue[5] = cmbDate.Date.ToString("yyyy-MM-dd");
+                    InputValue[0] = "InsertExportPosition"; InputValue[1] = path.Trim(); InputValue[2] = Session["userid"].ToString(); InputValue[3] = System.Web.HttpContext.Current.Session["usersegid"].ToString().Trim(); InputValue[4] = System.Web.HttpContext.Current.Session["LastCompany"].ToString().Trim(); InputValue[5] = cmbDate.Date.ToString("yyyy-MM-dd");
 
                     SQLProcedures.SelectProcedureArr("[Import_ProtectorMarginFile]", InputName, InputType, InputValue);
 
@@ -351,13 +337,11 @@ public partial class management_Marginfoiframe : System.Web.UI.Page, System.Web.
             {
                 if (Session["userid"] != null)
                 {
-                    DBEngine temp1 = new DBEngine(System.Configuration.ConfigurationSettings.AppSettings["DBConnectionDefault"]);
-
                     ClearArray();
 
                     InputName[0] = "Module";                    InputName[1] = "FilePath";                    InputName[2] = "ModifyUser";                    InputName[3] = "ExcSegmt";                    InputName[4] = "ComExchangeTrades_CompanyID";                    InputName[5] = "Date";
                     InputType[0] = "V";                    InputType[1] = "V";                    InputType[2] = "I";                    InputType[3] = "I";                    InputType[4] = "C";                    InputType[5] = "D";
-                    InputValue[0] = "InsertMarginFODataCSV"; InputValue[1] = path.ToString().Trim(); InputValue[2] = Session["userid"].ToString(); InputValue[3] = System.Web.HttpContext.Current.Session["usersegid"].ToString().Trim(); InputValue[4] = System.Web.HttpContext.Current.Session["LastCompany"].ToString().Trim(); InputValue[5] = cmbDate.Date.ToString("yyyy-MM-dd");
+                    InputValue[0] = "InsertMarginFODataCSV"; InputValue[1] = path.Trim(); InputValue[2] = Session["userid"].ToString(); InputValue[3] = System.Web.HttpContext.Current.Session["usersegid"].ToString().Trim(); InputValue[4] = System.Web.HttpContext.Current.Session["LastCompany"].ToString().Trim(); InputValue[5] = cmbDate.Date.ToString("yyyy-MM-dd");
 
                     SQLProcedures.SelectProcedureArr("[Import_ProtectorPeakMarginFile]", InputName, InputType, InputValue);
 
@@ -382,7 +366,7 @@ public partial class management_Marginfoiframe : System.Web.UI.Page, System.Web.
         }
         catch (Exception ex)
         {
-            importstatus.Text = ex.Message.ToString() + "<br>";
+            importstatus.Text = ex.Message + "<br>";
             importstatus.Text += "Error importing. Please try again";
             importstatus.ForeColor = System.Drawing.Color.Red;
             if (cmbFileType.SelectedValue == "4")

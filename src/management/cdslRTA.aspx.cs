@@ -13,8 +13,8 @@ public partial class management_cdslRTA : System.Web.UI.Page, System.Web.Session
     {
         if (!IsPostBack)
         {
-            String ComaPath = System.Web.HttpContext.Current.Request.Url.ToString();
-            oDBEngine.Call_CheckPageaccessebility(ComaPath);
+            String strPageURL = System.Web.HttpContext.Current.Request.Url.ToString();
+            oDBEngine.Call_CheckPageaccessebility(strPageURL);
         }
     }
     protected void Page_Load(object sender, EventArgs e)
