@@ -27,20 +27,18 @@ public partial class management_LiborRatePopup : System.Web.UI.Page
     }
     private void filldata()
     {
-       DataTable dt = new DataTable();
-
-       dt = oDBEngine.GetDataTable("select * from Trans_Libor where Libor_ID='" + id.Replace("'", "''") + "'");
+       DataTable dt = oDBEngine.GetDataTable("select * from Trans_Libor where Libor_ID='" + id.Replace("'", "''") + "'");
        string[,] FromCurr = oDBEngine.GetFieldValue("Master_Currency", "isnull(rtrim(Currency_Name),'')+' ['+isnull(rtrim(Currency_AlphaCode),'')+']',Currency_id", "Currency_id='" + dt.Rows[0]["Libor_CurFrom"].ToString() + "'", 2);
-       txtFromCurrency.Text = FromCurr[0, 0].ToString().Trim();
-       txtFromCurrency_hidden.Text = FromCurr[0, 1].ToString().Trim();
+       txtFromCurrency.Text = FromCurr[0, 0].Trim();
+       txtFromCurrency_hidden.Text = FromCurr[0, 1].Trim();
        DtAddRateDate.Value = Convert.ToDateTime(dt.Rows[0]["Libor_DateFrom"]);
        DtAddRateDate.ClientEnabled = false;
        txtFXRate.Text = dt.Rows[0]["Libor_Rate"].ToString();
     }
     protected void Page_PreInit(object sender, EventArgs e)
     {
-        string[] DALL = {"null"};  
-        Gm.PageInitializer(GenericMethod.WhichCall.PageLoad, DALL);
+        string[] args = {"null"};
+        Gm.PageInitializer(GenericMethod.WhichCall.PageLoad, args);
         
     }
     protected void Page_Load(object sender, EventArgs e)
@@ -97,9 +95,7 @@ public partial class management_LiborRatePopup : System.Web.UI.Page
 
         if (id == "Add")
         {
-            string id1 = id;
-            string FinalStr = "";
-            FinalStr = "<script language='javascript'>window.opener.PopulateGrid('" + HttpUtility.JavaScriptStringEncode(id1) + "');window.close();</script>";
+            string FinalStr = "<script language='javascript'>window.opener.PopulateGrid('" + HttpUtility.JavaScriptStringEncode(id) + "');window.close();</script>";
             ClientScript.RegisterStartupScript(this.GetType(), "JScript", FinalStr);
 
             string str = "";
@@ -178,9 +174,7 @@ public partial class management_LiborRatePopup : System.Web.UI.Page
         }
         if (id != "Add")
         {
-            string id1 = id;
-            string FinalStr = "";
-            FinalStr = "<script language='javascript'>window.opener.PopulateGrid('" + HttpUtility.JavaScriptStringEncode(id1) + "');window.close();</script>";
+            string FinalStr = "<script language='javascript'>window.opener.PopulateGrid('" + HttpUtility.JavaScriptStringEncode(id) + "');window.close();</script>";
             ClientScript.RegisterStartupScript(this.GetType(), "JScript", FinalStr);
 
 
