@@ -16,7 +16,7 @@ public partial class management_TradechangeCLD : System.Web.UI.Page
 {
     DBEngine oDBEngine = new DBEngine(ConfigurationManager.AppSettings["DBConnectionDefault"]);
     Converter oconverter = new Converter();
-    string[] idlist;
+    string[] dateFormats;
     /// <summary>
     /// The file name, paths and export data of a Generate are kept in the user's session for the
     /// same user's Download.
@@ -66,8 +66,8 @@ public partial class management_TradechangeCLD : System.Web.UI.Page
     {
 
         dtFor.EditFormatString = oconverter.GetDateFormat("Date");
-        idlist = oDBEngine.GetDate().GetDateTimeFormats();
-        dtFor.Value = Convert.ToDateTime(idlist[2]);
+        dateFormats = oDBEngine.GetDate().GetDateTimeFormats();
+        dtFor.Value = Convert.ToDateTime(dateFormats[2]);
 
     }
     /// <summary>
@@ -75,7 +75,7 @@ public partial class management_TradechangeCLD : System.Web.UI.Page
     /// table 2 lists the affected trades, and table 3 holds filedate, filecode and filedatetime for
     /// naming.
     /// </summary>
-    private void ExportTRDAECHANGE()
+    private void ExportTradeChange()
     {
 
         string strConn = ConfigurationSettings.AppSettings["DBConnectionDefault"];
@@ -91,11 +91,11 @@ public partial class management_TradechangeCLD : System.Web.UI.Page
                 dCmd.Parameters.AddWithValue("@Tradedate", dtFor.Value);
                 dCmd.Parameters.AddWithValue("@segment", Convert.ToInt32(Session["usersegid"].ToString()));
 
-                using (SqlDataAdapter damenu = new SqlDataAdapter(dCmd))
+                using (SqlDataAdapter daexport = new SqlDataAdapter(dCmd))
                 {
                     dsexport.Reset();
 
-                    damenu.Fill(dsexport);
+                    daexport.Fill(dsexport);
                 }
 
             }
@@ -109,7 +109,7 @@ public partial class management_TradechangeCLD : System.Web.UI.Page
             // The name is TMCODE + "_CLD" + filedate + "." + filecode, for example
             // "1234_CLD0101.T01". Download later takes its last two characters as the acceptance
             // code.
-            filename = dsexport.Tables[0].Rows[0]["TMCODE"].ToString() + "_CLD" + "" + dsexport.Tables[3].Rows[0]["filedate"].ToString() + "." + dsexport.Tables[3].Rows[0]["filecode"].ToString();
+            filename = dsexport.Tables[0].Rows[0]["TMCODE"].ToString() + "_CLD" + dsexport.Tables[3].Rows[0]["filedate"].ToString() + "." + dsexport.Tables[3].Rows[0]["filecode"].ToString();
             ScriptManager.RegisterStartupScript(this, this.GetType(), "fnalertshow", "alertshow();", true);
 
             txtname.Text = filename;
@@ -175,7 +175,7 @@ public partial class management_TradechangeCLD : System.Web.UI.Page
     protected void Generate_Click(object sender, EventArgs e)
     {
 
-        ExportTRDAECHANGE();
+        ExportTradeChange();
 
     }
     /// <summary>
@@ -199,7 +199,7 @@ public partial class management_TradechangeCLD : System.Web.UI.Page
             id = idtable.Rows[0][0].ToString();
         }
 
-        string path1 = "ExportFiles/CLD/" + txtname.Text + '_' + HttpContext.Current.Session["userid"].ToString() + '_' + dsexport.Tables[3].Rows[0]["filedatetime"].ToString();
+        string newsavefilepath = "ExportFiles/CLD/" + txtname.Text + '_' + HttpContext.Current.Session["userid"].ToString() + '_' + dsexport.Tables[3].Rows[0]["filedatetime"].ToString();
         string exportFolder = Path.GetFullPath(Server.MapPath("../ExportFiles/CLD/"));
         if (!exportFolder.EndsWith(Path.DirectorySeparatorChar.ToString()))
         {
@@ -216,7 +216,7 @@ public partial class management_TradechangeCLD : System.Web.UI.Page
         System.IO.File.Delete(path);
         path = newPath;
 
-        oDBEngine.SetFieldValue("Trans_ExportFiles", " ExportFiles_Name='" + txtname.Text.Replace("'", "''") + "',ExportFiles_Path='" + path1.Replace("'", "''") + "'", "ExportFiles_ID='" + id + "'");
+        oDBEngine.SetFieldValue("Trans_ExportFiles", " ExportFiles_Name='" + txtname.Text.Replace("'", "''") + "',ExportFiles_Path='" + newsavefilepath.Replace("'", "''") + "'", "ExportFiles_ID='" + id + "'");
 
         using (StreamWriter sw = new StreamWriter(path, false))
         {
@@ -260,7 +260,7 @@ public partial class management_TradechangeCLD : System.Web.UI.Page
             oDBEngine.SetFieldValue("trans_exchangetrades", "exchangetrades_tradechangeacceptedbyexchange='" + txtname.Text.Substring(txtname.Text.Length - 2, 2).Replace("'", "''") + "' ", "exchangetrades_id='" + dsexport.Tables[2].Rows[i]["exchangetrades_id"].ToString().Replace("'", "''") + "'");
         }
 
-        fn();
+        StreamExportFile();
 
     }
 
@@ -268,7 +268,7 @@ public partial class management_TradechangeCLD : System.Web.UI.Page
     /// Streams the recorded file as an attachment. Response.End ends the request, so nothing after
     /// it runs.
     /// </summary>
-    protected void fn()
+    protected void StreamExportFile()
     {
 
         // idfilepath is stored relative to the site root; the "..\" prefix resolves it from this
