@@ -77,36 +77,32 @@ public partial class management_contractnogenarationiframe : System.Web.UI.Page,
     /// </summary>
     void System.Web.UI.ICallbackEventHandler.RaiseCallbackEvent(string eventArgument)
     {
-        DataTable dt = new DataTable();
-        string a = eventArgument.ToString();
-        string[] a1 = a.Split('~');         
+        DataTable dt;
+        string[] argParts = eventArgument.Split('~');
         string str = "";
-        string STR = "";
         // A combo change needs no server data, so it returns early and the callback result stays
         // as the last value of the field.
-        if (a1[0] == "ComboChange")
+        if (argParts[0] == "ComboChange")
         {
             return;
         }
 
         // Every kind other than ComboChange must carry a second '~' part, and each item in it must
         // contain ';'.
-        string[] spDetails = a1[1].Split(',');
+        string[] spDetails = argParts[1].Split(',');
 
         for (int i = 0; i < spDetails.Length; i++)
         {
-            if (a1[0] != "Clients")
+            if (argParts[0] != "Clients")
             {
                 string[] val = spDetails[i].Split(';');
                 if (str == "")
                 {
                     str = val[0];
-                    STR = val[0] + ";" + val[1];
                 }
                 else
                 {
                     str = str + "," + val[0];
-                    STR = STR + "," + val[0] + ";" + val[1];
                 }
             }
             else
@@ -117,31 +113,29 @@ public partial class management_contractnogenarationiframe : System.Web.UI.Page,
                 if (str == "")
                 {
                     str = "'" + val1[0] + "'";
-                    STR = "'" + val1[0] + "';" + val[1];
                 }
                 else
                 {
                     str = str + ",'" + val1[0] + "'";
-                    STR = STR + ",'" + val1[0] + "';" + val[1];
                 }
             }
         }
 
         // Scrips and Clients are sent back as the joined list of chosen values, for the page to
         // store.
-        if (a1[0] == "ScripsExchange")
+        if (argParts[0] == "ScripsExchange")
         {
             data = "ScripsExchange~" + str;
             return;
         }
 
-        else if (a1[0] == "Clients")
+        else if (argParts[0] == "Clients")
         {
             data = "Clients~" + str;
             return;
         }
 
-        else if (a1[0] == "Branch")
+        else if (argParts[0] == "Branch")
         {
             // Branch ids are turned into the distinct client ids of those branches, in the form
             // 'a','b'. If there are no matches, the variable stays NULL and the reply is
@@ -151,13 +145,13 @@ public partial class management_contractnogenarationiframe : System.Web.UI.Page,
             data = "Clients~" + dt.Rows[0][0].ToString();
             return;
         }
-        else if (a1[0] == "Group")
+        else if (argParts[0] == "Group")
         {
 
             // Group needs a third '~' part, the group type. Clients are picked by group type and
             // by the chosen group masters, and the reply is in the same quoted-list form as
             // Branch.
-            dt = oDBEngine.GetDataTable("declare @CustomerID varchar(max) select @CustomerID=coalesce(@CustomerID+''',''', '') + Convert(varchar,cnt_internalID) from (Select Distinct cnt_internalID from tbl_master_contact WHERE   cnt_internalId like 'CL%' and cnt_internalid in (select grp_contactid from tbl_trans_group where grp_grouptype='" + a1[2].ToString().Replace("'", "''") + "' and grp_groupmaster in (select * from dbo.fnSplitReturnTable('" + str.ToString().Replace("'", "''") + "',',')))) rr set @CustomerID=''''+@CustomerID+'''' select @CustomerID");
+            dt = oDBEngine.GetDataTable("declare @CustomerID varchar(max) select @CustomerID=coalesce(@CustomerID+''',''', '') + Convert(varchar,cnt_internalID) from (Select Distinct cnt_internalID from tbl_master_contact WHERE   cnt_internalId like 'CL%' and cnt_internalid in (select grp_contactid from tbl_trans_group where grp_grouptype='" + argParts[2].Replace("'", "''") + "' and grp_groupmaster in (select * from dbo.fnSplitReturnTable('" + str.Replace("'", "''") + "',',')))) rr set @CustomerID=''''+@CustomerID+'''' select @CustomerID");
 
             data = "Clients~" + dt.Rows[0][0].ToString();
 
@@ -188,7 +182,7 @@ public partial class management_contractnogenarationiframe : System.Web.UI.Page,
                    
             // The first returned value is split on ','. Only the part before any comma is parsed
             // as the date.
-            string[] date1 = date[0, 0].ToString().Split(',');
+            string[] date1 = date[0, 0].Split(',');
             dtfor.Value = Convert.ToDateTime(date1[0]);
         }
         else
@@ -223,12 +217,12 @@ public partial class management_contractnogenarationiframe : System.Web.UI.Page,
     protected void btnshow_Click(object sender, EventArgs e)
     {
 
-        procedure();
+        RunContractNumberGeneration();
                            
     }
    
         
-    private void procedure()
+    private void RunContractNumberGeneration()
     {      
         using (SqlConnection con = new SqlConnection(ConfigurationManager.AppSettings["DBConnectionDefault"]))
         {
@@ -380,7 +374,7 @@ public partial class management_contractnogenarationiframe : System.Web.UI.Page,
     private void divdisplay()
     {
         ds = (System.Data.DataSet)ViewState["dataset"];
-        string str = string.Empty;
+        string str;
         int i = 0;
         DataTable dtGridData;
 
@@ -394,8 +388,6 @@ public partial class management_contractnogenarationiframe : System.Web.UI.Page,
         str += "<td align=\"center\" ><b>Sett. Type</b></td>";
         str += "<td align=\"center\" ><b>Total Cntr No.</b></td>";
         str += "<td align=\"center\" ><b>Cntr Range</b></td></tr>";
-
-        dtGridData = new DataTable();
 
         // The same choice of table as in procedure: table 1 when there are three or more tables,
         // otherwise table 0.
@@ -432,15 +424,13 @@ public partial class management_contractnogenarationiframe : System.Web.UI.Page,
 
     protected string GetRowColor(int i)
     {
-        // The post-increment changes only the local copy, so the color depends only on whether the
-        // value passed in is even.
-        if (i++ % 2 == 0)
+        if (i % 2 == 0)
             return "#fff0f5";
         else return "White";
     }
     protected void btnremove_Click(object sender, EventArgs e)
     {
-        procedure();       
+        RunContractNumberGeneration();       
     }
     public void BindGroup()
     {
@@ -460,7 +450,7 @@ public partial class management_contractnogenarationiframe : System.Web.UI.Page,
     /// </summary>
     protected void BtnGroup_Click(object sender, EventArgs e)
     {
-        if ((ddlGroupBy.SelectedItem.Value.ToString().Trim() == "Group") && (HiddenField_Group.Value.ToString().Trim() == ""))
+        if ((ddlGroupBy.SelectedItem.Value.Trim() == "Group") && (HiddenField_Group.Value.Trim() == ""))
         {
             BindGroup();
         }       
