@@ -334,7 +334,7 @@ public partial class management_tradeentrycommpopup : System.Web.UI.Page
                 Brok_Oth = "2";
             }
 
-            Page.ClientScript.RegisterStartupScript(this.GetType(), "pageload", "<script>PageLoad_Edit('" + Brok_Oth.ToString().Trim() + "');</script>");
+            Page.ClientScript.RegisterStartupScript(this.GetType(), "pageload", "<script>PageLoad_Edit('" + Brok_Oth.Trim() + "');</script>");
         }
         else
         {
@@ -358,7 +358,7 @@ public partial class management_tradeentrycommpopup : System.Web.UI.Page
         }
         if (cmbSoldTo.SelectedItem.Text == "Clients")
         {
-            if (BuySaleType.ToString().Trim() == "4")
+            if (BuySaleType.Trim() == "4")
             {
                 BuySaleType = "2";
             }
@@ -379,12 +379,12 @@ public partial class management_tradeentrycommpopup : System.Web.UI.Page
         //Add
         if (Request.QueryString["type"].ToString() == "Add")
         {
-            InsertReord(BuySaleType.ToString().Trim());
+            InsertRecord(BuySaleType.Trim());
         }
         //Modify
         else
         {
-            ModifyReord();
+            ModifyRecord();
 
         }
     }
@@ -392,7 +392,7 @@ public partial class management_tradeentrycommpopup : System.Web.UI.Page
     /// The fields, stype and values arrays are matched by index. Each name must line up with its
     /// value, and QTY and RATE are typed "DE" while the rest are "V".
     /// </summary>
-    private void InsertReord(string BuySaleType)
+    private void InsertRecord(string BuySaleType)
     {
 
         string[] fields = new string[18];
@@ -448,28 +448,28 @@ public partial class management_tradeentrycommpopup : System.Web.UI.Page
         // throws.
         values[5] = Session["LastSettNo"].ToString().Trim().Substring(0, 7);
         values[6] = Session["LastSettNo"].ToString().Trim().Substring(7, 1);
-        values[7] = txtbuy_hidden.Text.ToString().Trim();
-        values[8] = txtsell_hidden.Text.ToString().Trim();
-        values[9] = txtInstrument_hidden.Text.ToString().Trim();
-        values[10] = txtqty.Text.ToString().Trim();
-        values[11] = txtrate.Text.ToString().Trim();
-        values[12] = txtorderno.Text.ToString().Trim();
-        values[13] = txttradeno.Text.ToString().Trim();
+        values[7] = txtbuy_hidden.Text.Trim();
+        values[8] = txtsell_hidden.Text.Trim();
+        values[9] = txtInstrument_hidden.Text.Trim();
+        values[10] = txtqty.Text.Trim();
+        values[11] = txtrate.Text.Trim();
+        values[12] = txtorderno.Text.Trim();
+        values[13] = txttradeno.Text.Trim();
         // ddlremarks must have a selected item, or SelectedItem is null and this throws.
-        values[14] = ddlremarks.SelectedItem.Value.ToString().Trim();
-        values[15] = txtCategory.Text.ToString().Trim();
+        values[14] = ddlremarks.SelectedItem.Value.Trim();
+        values[15] = txtCategory.Text.Trim();
         values[16] = HttpContext.Current.Session["ExchangeSegmentID"].ToString().Trim();
-        values[17] = BuySaleType.ToString().Trim();
+        values[17] = BuySaleType.Trim();
 
         ds = SQLProcedures.SelectProcedureArrDS("[TradesEntryComm]", fields, stype, values);
         // closepopup('1') tells the opener that a trade was added; '2' is used after a modify.
         ScriptManager.RegisterStartupScript(this, this.GetType(), "hi", "closepopup('1');", true);
     }
     /// <summary>
-    /// Same as InsertReord, except there are no buy/sell client fields or type code, and the trade
+    /// Same as InsertRecord, except there are no buy/sell client fields or type code, and the trade
     /// is found by EXCHID from the "id" query value.
     /// </summary>
-    private void ModifyReord()
+    private void ModifyRecord()
     {
 
         string[] fields = new string[16];
@@ -516,16 +516,16 @@ public partial class management_tradeentrycommpopup : System.Web.UI.Page
         values[2] = Session["LastCompany"].ToString().Trim();
         values[3] = Session["userid"].ToString().Trim();
         values[4] = Session["LastFinYear"].ToString().Trim();
-        // The same 7+1 split of LastSettNo as in InsertReord, with the same minimum length of 8.
+        // The same 7+1 split of LastSettNo as in InsertRecord, with the same minimum length of 8.
         values[5] = Session["LastSettNo"].ToString().Trim().Substring(0, 7);
         values[6] = Session["LastSettNo"].ToString().Trim().Substring(7, 1);
-        values[7] = txtInstrument_hidden.Text.ToString().Trim();
-        values[8] = txtqty.Text.ToString().Trim();
-        values[9] = txtrate.Text.ToString().Trim();
-        values[10] = txtorderno.Text.ToString().Trim();
-        values[11] = txttradeno.Text.ToString().Trim();
-        values[12] = ddlremarks.SelectedItem.Value.ToString().Trim();
-        values[13] = txtCategory.Text.ToString().Trim();
+        values[7] = txtInstrument_hidden.Text.Trim();
+        values[8] = txtqty.Text.Trim();
+        values[9] = txtrate.Text.Trim();
+        values[10] = txtorderno.Text.Trim();
+        values[11] = txttradeno.Text.Trim();
+        values[12] = ddlremarks.SelectedItem.Value.Trim();
+        values[13] = txtCategory.Text.Trim();
         values[14] = HttpContext.Current.Session["ExchangeSegmentID"].ToString().Trim();
         values[15] = Request.QueryString["id"].ToString().Trim();
 
